@@ -3,10 +3,8 @@ namespace LORRIVEX.JsonAdapter
     using Comms.AccessEngine.Data;
     using Comms.Devices.FunLine.Results;
     using LORRIVEX.Comms.DeviceScanner;
-    using Globals.F;
-    using Globals.L;
+    using global::Globals.F;
     using Helpers;
-    using Others;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -344,6 +342,67 @@ namespace LORRIVEX.JsonAdapter
         }
 
         /// <summary>
+        /// Sends command AddCardReaderDevice to AccessEngine.
+        /// </summary>
+        /// <param name="deviceType"></param>
+        /// <param name="comPort">The COM port of the device</param>
+        /// <returns>If the device has been successfully created then this method returns the managed device unique Id else null.</returns>
+        [LORRIVEXApiMethod(LORRIVEXApiOperationType.Configuration, "Add device", "General / Device modification", LORRIVEXApiType.Request, "DC_AddCardReaderDeviceRequest")]
+        public string AddCardReaderDevice([LORRIVEXApiParameter(LORRIVEXApiRestLocation.Any, "", "",
+            "Type of the device (card reader)", "", false)]LORRIVEXDeviceType deviceType,
+            [LORRIVEXApiParameter(LORRIVEXApiRestLocation.Any, "", "",
+            "Unique identification of the device", "", true)]NewDeviceIdentification newDeviceId = null,
+            [LORRIVEXApiParameter(LORRIVEXApiRestLocation.Any, "", "", "COM port of the device", "0", false)] byte comPort = 0,
+            string serialNumber = "",
+            [LORRIVEXApiParameter(LORRIVEXApiRestLocation.AdditionalParameters, "", "",
+            "Automatically scans for connected readers", "false", false)] bool autoScan = false,
+            string masterKey = "",
+            [LORRIVEXApiParameter(LORRIVEXApiRestLocation.AdditionalParameters, "", "",
+            "The block used for segment(locker) number", "4", false)]byte lockerSegmentBlock = 4,
+            [LORRIVEXApiParameter(LORRIVEXApiRestLocation.Any, "", "", "Defines weather the device status notifications are received independent of adapter", "true", false)] bool sendNotificationsToAllAdapters = true)
+        {
+            string uniqueId = null;
+            string deviceId = newDeviceId != null ? newDeviceId.DeviceId : null;
+            lock (this)
+            {
+                CommandExecutionContext commandContext = Thread.GetData(JsonService.ThreadDataSlot) as CommandExecutionContext;
+                if (commandContext == null)
+                    throw new Exception("Thread in which method ExecuteJsonCommand is executed is not associated with command execution context");
+
+                if (this.GuaranteeDeviceIdUnique(deviceId, deviceType))
+                {
+                    var ownerClientName = JsonService.ClientNameManager.GetClientName(commandContext.SendingCommandClientId);
+
+                    var device = this._adapter.AccessEngine.CreateCardReaderDevice(deviceType, ownerClientName, comPort, serialNumber,
+                        autoScan, masterKey, lockerSegmentBlock);
+                    device.SendNotificationsToAllAdapters = sendNotificationsToAllAdapters;
+                    bool success = false;
+                    // Added to support user defined unique device ID
+                    if (string.IsNullOrWhiteSpace(deviceId))
+                    {
+                        deviceId = Guid.NewGuid().ToString("D");
+                    }
+
+                    success = this._adapter.AccessEngine.AddManagedDevice(this._adapter.AdapterId, device, deviceId);
+
+
+                    if (success)
+                        uniqueId = deviceId;
+                    else
+                        throw new Exception("Error occured while adding the device");
+                    _adapter.OnDeviceAdding(device, string.Empty, 0);
+
+                }
+                else
+                {
+                    throw new Exception($"A device with a different type and the same unique Id was already added and couldnot be removed.");
+                }
+            }
+
+            return uniqueId;
+        }
+
+        /// <summary>
         /// Sends command AddMobileDevices for SEO emulator device
         /// </summary>
         /// <returns></returns>
@@ -370,6 +429,7 @@ namespace LORRIVEX.JsonAdapter
                 {
                     var ownerClientName = JsonService.ClientNameManager.GetClientName(commandContext.SendingCommandClientId);
                     var device = this._adapter.AccessEngine.CreateMobileDevice(ownerClientName);
+                    device.Model = deviceType;
                     device.SendNotificationsToAllAdapters = sendNotificationsToAllAdapters;
 
                     if (string.IsNullOrWhiteSpace(deviceId))
@@ -460,7 +520,7 @@ namespace LORRIVEX.JsonAdapter
                     {
                         var description = new Helpers.DeviceDescription();
                         description.DeviceId = device.UniqueId;
-                        description.DeviceType = device.DeviceType;
+                        description.DeviceType = (LORRIVEXDeviceType)device.Model;
                         description.OwnerClientName = device.OwnerClientName;
                         description.SendNotificationsToAllAdapters = device.SendNotificationsToAllAdapters;
 
@@ -1685,7 +1745,7 @@ namespace LORRIVEX.JsonAdapter
                     if (existingDevice != null)
                     {
                         //if the ID is the same and it has the same type, the existing device is removed
-                        if (deviceType.ToString().ToLowerInvariant() == existingDevice.DeviceType.ToString().ToLowerInvariant())
+                        if (deviceType.ToString().ToLowerInvariant() == existingDevice.Model.ToString().ToLowerInvariant())
                         {
                             LORRIVEX.Logging.ApplicationLogger.LogCritical($"The existing device with Id {deviceId} was terminated and removed because another device of the same type was added with the same unique Id");
                             result = this.QuickRemoveDevice(existingDevice);

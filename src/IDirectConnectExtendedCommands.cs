@@ -5,9 +5,7 @@ using LORRIVEX.Comms.Devices;
 using LORRIVEX.Utils.Enums;
 using LORRIVEX.Comms.Devices;
 using LORRIVEX.Direct.Connect.Commands;
-using LORRIVEX.Comms.DeviceScanner.Devices;
 using LORRIVEX.Comms.AccessEngine.Data;
-using LORRIVEX.Comms.Devices.FunLine.Actions.FunlineProperties;
 using LORRIVEX.Comms.Devices.FunLine.Results;
 using LORRIVEX.JsonAdapter.Helpers;
 

@@ -33,6 +33,8 @@ namespace LORRIVEX.JsonAdapter
 
         public IMobileEventsSection MobileEventsSection { get; private set; }
 
+        public IGATIO055EventsSection GATIO055EventsSection { get; private set; }
+
         public string GeneralConfiguration { get { return JsonConfiguration.GeneralConfigurationXml; } }
 
         public string GeneralConfigurationHelpText { get; private set; }
@@ -50,6 +52,7 @@ namespace LORRIVEX.JsonAdapter
             MobileEventsSection = new MobileEventsSection();
             ConfigurationEventsSection = new ConfigurationEventsSection();
             NetWriterEventSection = new NetWriterEventsSection();
+            GATIO055EventsSection = new GATIO055EventsSection();
             GeneralConfigurationHelpText = "This is a general configuration for JsonAdapter";
         }
 

@@ -22,15 +22,6 @@ using LORRIVEX.JsonAdapter.LORRIVEXVendoSpecifics;
 using LORRIVEX.JsonAdapter.Managers;
 using System.Threading.Tasks;
 using LORRIVEX.JsonAdapter.Commands;
-using LORRIVEX.Direct.Connect.Commands.LORRIVEXVendoSpecific;
-using LORRIVEX.Direct.Connect.Commands.Access;
-using LORRIVEX.Direct.Connect.Commands.CardReader;
-using LORRIVEX.Direct.Connect.Commands.Funline;
-using LORRIVEX.Direct.Connect.Commands.Configuration;
-using LORRIVEX.Direct.Connect.Commands.Lock;
-using LORRIVEX.Direct.Connect.Commands.Testing;
-using LORRIVEX.Direct.Connect.Commands.Wiegand;
-using LORRIVEX.Direct.Connect.Commands.Ant;
 using System.Linq.Expressions;
 using LORRIVEX.Framework;
 using LORRIVEX.Utils.Attributes;
@@ -566,7 +557,7 @@ namespace LORRIVEX.JsonAdapter
             var name = request.Caption;
             bool foundSupportedCommand;
 
-            var command = FindCommand(name, device == null ? default(LORRIVEXDeviceType?) : device.DeviceType, out foundSupportedCommand);
+            var command = FindCommand(name, device == null ? default(LORRIVEXDeviceType?) : (LORRIVEXDeviceType)device.Model, out foundSupportedCommand);
             var accessEngineResponseName = command != null ? command.ResponseCommand : null;
 
             result = new AccessEngineResponse(
@@ -576,7 +567,7 @@ namespace LORRIVEX.JsonAdapter
             
             try
             {
-                var executionResult = ExecuteJsonCommand(request, device == null ? default(LORRIVEXDeviceType?) : device.DeviceType);
+                var executionResult = ExecuteJsonCommand(request, device == null ? default(LORRIVEXDeviceType?) : (LORRIVEXDeviceType)device.Model);
 
                 result.Result.Successful = false;
                 if (executionResult != null && executionResult.Successful)

@@ -29,7 +29,7 @@ namespace LORRIVEX.JsonAdapter
             return ret;
         }
 
-        public static void ProcessServerNotification(string methodName, string group, IDeviceInformation device, object argsHolder, Dictionary<string, object> additionalParameters = null)
+        public static void ProcessServerNotification(string methodName, string group, IDeviceInformation device, object argsHolder = null, Dictionary<string, object> additionalParameters = null)
         {
             // Unlike requests, the method name is matched case sensitively and IsRequest is not
             // checked. A null device sends a null device id.

@@ -24,6 +24,7 @@ namespace LORRIVEX.JsonAdapter.Commands
     public class AuthenticationResponseA : AccessEngineResponse
     {
         public string AuthenticationString { get; set; }
+        public bool LoggedIn { get; set; }
         public AuthenticationResponseA(AccessEngineRequest request) : base(request, typeof(AuthenticationResponseA).Name)
         {
         }
@@ -32,6 +33,7 @@ namespace LORRIVEX.JsonAdapter.Commands
     [Serializable]
     public class AuthenticationResponseB : AccessEngineResponse
     {
+        public bool LoggedIn { get; set; }
         public AuthenticationResponseB(AccessEngineRequest request) : base(request, typeof(AuthenticationResponseB).Name)
         {
         }

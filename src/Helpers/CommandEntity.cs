@@ -266,7 +266,7 @@ namespace LORRIVEX.JsonAdapter.Helpers
                             case "dc_":
                                 // The dc_ prefix maps to the same group for both commands and
                                 // events.
-                                group = typeof(DirectConnect.Commands.DirectConnectExtendedCommands).Name; break;
+                                group = typeof(DirectConnectExtendedCommands).Name; break;
                             case "fl_":
                                 group = typeof(IFunlineCommandsSection).Name; break;
                             case "nw_":
@@ -287,13 +287,15 @@ namespace LORRIVEX.JsonAdapter.Helpers
                             case "cr_":
                                 group = typeof(ICardReaderEventsSection).Name; break;
                             case "dc_":
-                                group = typeof(DirectConnect.Commands.DirectConnectExtendedCommands).Name; break;
+                                group = typeof(DirectConnectExtendedCommands).Name; break;
                             case "fl_":
                                 group = typeof(IFunlineEventsSection).Name; break;
                             case "nw_":
                                 group = typeof(INetWriterEventsSection).Name; break;
                             case "md_":
                                 group = typeof(IMobileEventsSection).Name; break;
+                            case "io_":
+                                group = typeof(IGATIO055EventsSection).Name; break;
                         }
                         break;
                 }

@@ -1,7 +1,4 @@
-using LORRIVEX.Comms.Access.Extensions;
 using LORRIVEX.Comms.AccessEngine.Data;
-using LORRIVEX.Comms.AccessEngine.Data.DataModel;
-using LORRIVEX.JsonAdapter.Converters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -67,7 +64,7 @@ namespace LORRIVEX.JsonAdapter.Helpers
         /// Converts a deserialized JSON value into targetType; a nullable target is handled as its
         /// underlying type, and null input returns null.
         /// </summary>
-        public static object ConvertValue(object value, Type targetType)
+        public static object ConvertValue(this object value, Type targetType)
         {
             object ret = null;
             var converter = new Newtonsoft.Json.JsonSerializer();

@@ -351,6 +351,8 @@ namespace LORRIVEX.JsonAdapter.Interface
                         {
                             ClientConnected(this, new ClientConnectedEventArgs(client));
                         }
+                        // Frames that arrived before the handler was attached are read now.
+                        this.Client_MessageReceived(client, EventArgs.Empty);
                     }
                     else
                     {
