@@ -50,6 +50,7 @@ namespace LORRIVEX.JsonAdapter
         /// strings for the port and the flag defaults repeat the C# defaults and must be kept equal
         /// to them.
         /// </summary>
+        [LORRIVEXApiMethod(LORRIVEXApiOperationType.Post, "Add Access device", "General / Commands", LORRIVEXApiType.Implementation, "DC_AddAccessDeviceRequest", null, "DC_AddAccessDeviceResponse", false)]
         string AddAccessDevice(
                                                                [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Device Type", isRequiredParameter : true)]
                                                                LORRIVEXDeviceType deviceType, 
@@ -132,6 +133,7 @@ namespace LORRIVEX.JsonAdapter
                                                                      bool sendNotificationsToAllAdapters = true);
 
 
+        [LORRIVEXApiMethod(LORRIVEXApiOperationType.Post, "Add Mobile device", "General / Commands", LORRIVEXApiType.Implementation, "DC_AddMobileDeviceRequest", null, "DC_AddMobileDeviceResponse", false)]
         string AddMobileDevice(
                                                                [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Device Type", isRequiredParameter : true)]
                                                                LORRIVEXDeviceType deviceType, 
@@ -261,8 +263,10 @@ namespace LORRIVEX.JsonAdapter
         /// <summary>
         /// The client name is a required string. GetClientName returns it as a string.
         /// </summary>
+        [LORRIVEXApiMethod(LORRIVEXApiOperationType.Post, "Set client name", "General / Commands", LORRIVEXApiType.Implementation, "DC_SetNameRequest", null, "DC_SetNameResponse", false)]
         void SetClientName([LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Name", isRequiredParameter: true)] string name);
 
+        [LORRIVEXApiMethod(LORRIVEXApiOperationType.Post, "Get client name", "General / Commands", LORRIVEXApiType.Implementation, "DC_GetNameRequest", null, "DC_GetNameResponse", false)]
         string GetClientName();
 
         /// <summary>
@@ -307,6 +311,7 @@ namespace LORRIVEX.JsonAdapter
         /// controlType is a nested enum of ReaderStatusLORRIVEXVendoResult. Values sent in JSON
         /// must therefore match members of that enum.
         /// </summary>
+        [LORRIVEXApiMethod(LORRIVEXApiOperationType.Post, "Send command", "Funline Devices / Advanced commands", LORRIVEXApiType.Implementation, "DC_LORRIVEXVendingSendCommandRequest", new[] { "LORRIVEXVendo" }, "DC_LORRIVEXVendingSendCommandResponse", false)]
         bool LORRIVEXVendingSendCommand(
                                                                   [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Device", "", "", "", false, "dcdevicecommand", isRequiredParameter : true)]
                                                                   IDeviceInformation device, 
@@ -404,12 +409,14 @@ namespace LORRIVEX.JsonAdapter
          * All devices operations 
          */
 
+        [LORRIVEXApiMethod(LORRIVEXApiOperationType.Post, "Scan devices", "General / Commands", LORRIVEXApiType.Implementation, "DC_ScanDevicesRequest", null, "DC_ScanDevicesResponse", false)]
         void ScanDevices(int networkScanTimeout, string subnetMask, bool useAllNetworkInterfaces);
 
         /// <summary>
         /// Takes the same three arguments as ScanDevices. networkScanTimeout is an int whose unit
         /// is not stated here. useAllNetworkInterfaces chooses whether every interface is scanned.
         /// </summary>
+        [LORRIVEXApiMethod(LORRIVEXApiOperationType.Post, "Scan devices ASYNC", "General / Commands", LORRIVEXApiType.Implementation, "DC_ScanDevicesASYNCRequest", null, "DC_ScanDevicesASYNCResponse", false)]
         void ScanDevicesAsync(int networkScanTimeout, string subnetMask, bool useAllNetworkInterfaces);
     }
 }
