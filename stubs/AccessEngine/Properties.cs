@@ -62,7 +62,7 @@ namespace LORRIVEX.Comms.AccessEngine.Data
 
         public LockerInfo LockerSegment { get; set; }
         public byte LockerSegmentBlock { get; set; }
-        public string SerialNumber { get; private set; }
+        public string SerialNumber { get; }
     }
 
     public class NetWriterPropertiesSection : INetWriterPropertiesSection
@@ -71,7 +71,7 @@ namespace LORRIVEX.Comms.AccessEngine.Data
 
         public LockerInfo LockerSegment { get; set; }
         public int ReadInterval { get; set; } = 500;
-        public string SerialNumber { get; private set; }
+        public string SerialNumber { get; }
     }
 }
 
