@@ -20,7 +20,7 @@ namespace LORRIVEX.JsonAdapter.Managers
                     while (true)
                     {
                         clientName = "Client" + counter;
-                        if (!this._clientNames.Any(x => x.Item2 == clientName))
+                        if (!this._clientNames.Any(x => x.Item2.Equals(clientName, StringComparison.OrdinalIgnoreCase)))
                         {
                             break;
                         }

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace LORRIVEX.JsonAdapter.Tests
+{
+    /// <summary>
+    /// C2 client names, C14 frames and the framing of the adapter's TCP clients.
+    /// </summary>
+    public class ClientTests
+    {
+        [Fact]
+        public void ClientsAreNamedAndTakingAConnectedNameDisconnectsItsHolder()
+        {
+            using (var first = new TestClient())
+            using (var second = new TestClient())
+            {
+                Assert.StartsWith("Client", (string)first.Request("DC_GetNameRequest")["Parameters"]["Result"]);
+                Assert.True(first.Request("DC_SetNameRequest", null, new { name = "Desk" })["Result"].Value<bool>("Successful"));
+                Assert.Equal("Desk", (string)first.Request("DC_GetNameRequest")["Parameters"]["Result"]);
+
+                Assert.True(second.Request("DC_SetNameRequest", null, new { name = "desk" })["Result"].Value<bool>("Successful"));
+                Assert.Equal("desk", (string)second.Request("DC_GetNameRequest")["Parameters"]["Result"]);
+                Assert.True(SpinWait.SpinUntil(() => first.IsClosed, 5000));
+            }
+        }
+
+        [Fact]
+        public void CompressedFrameIsReadAndABadFrameIsLoggedWithoutClosingTheConnection()
+        {
+            using (var client = new TestClient())
+            {
+                var json = "{\"Caption\":\"DC_GetAdapterVersionRequest\",\"Id\":\"" + Guid.Empty + "\"}";
+                var compressed = new MemoryStream();
+                using (var gzip = new GZipStream(compressed, CompressionMode.Compress))
+                {
+                    gzip.Write(Encoding.UTF8.GetBytes(json));
+                }
+                client.SendRaw(TestClient.Frame("*ziped*" + Convert.ToBase64String(compressed.ToArray())));
+                Assert.Equal(Constants.Version, (string)client.WaitFor(x => (string)x["RequestId"] == Guid.Empty.ToString())["Parameters"]["Result"]);
+
+                var log = new StringWriter();
+                var standardError = Console.Error;
+                Console.SetError(log);
+                try
+                {
+                    client.SendRaw(TestClient.Frame("this is not JSON"));
+                    Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("JsonInterfaceClient.DataReceivedCallback"), 5000));
+                    client.SendRaw(TestClient.Frame("*ziped*not base64"));
+                    Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("Invalid data received"), 5000));
+                    Assert.True(client.Request("DC_KeepAliveRequest")["Result"].Value<bool>("Successful"));
+                }
+                finally
+                {
+                    Console.SetError(standardError);
+                }
+            }
+        }
+
+        [Fact]
+        public void TwoFramesInOneReadAndAFrameSplitOverTwoReadsAreAnswered()
+        {
+            using (var client = new TestClient())
+            {
+                var first = TestClient.Frame("{\"Caption\":\"DC_KeepAliveRequest\",\"Id\":\"00000000-0000-0000-0000-000000000001\"}");
+                var second = TestClient.Frame("{\"Caption\":\"DC_KeepAliveRequest\",\"Id\":\"00000000-0000-0000-0000-000000000002\"}");
+                client.SendRaw(first.Concat(second).ToArray());
+                Assert.NotNull(client.WaitFor(x => (string)x["RequestId"] == "00000000-0000-0000-0000-000000000001"));
+                Assert.NotNull(client.WaitFor(x => (string)x["RequestId"] == "00000000-0000-0000-0000-000000000002"));
+
+                client.SendRaw(first.Take(10).ToArray());
+                Thread.Sleep(200);
+                client.SendRaw(first.Skip(10).ToArray());
+                Assert.NotNull(client.WaitFor(x => (string)x["RequestId"] == "00000000-0000-0000-0000-000000000001"));
+            }
+        }
+    }
+}
