@@ -120,7 +120,7 @@ namespace LORRIVEX.Comms.AccessEngine
             lock (this._devices)
             {
                 var managedDevice = (ManagedDevice)device;
-                if (string.IsNullOrEmpty(uniqueId) || this._devices.Contains(managedDevice) || this.Find(uniqueId) != null)
+                if (this.Find(uniqueId) != null)
                 {
                     return false;
                 }
@@ -134,12 +134,9 @@ namespace LORRIVEX.Comms.AccessEngine
         {
             lock (this._devices)
             {
-                var managedDevice = device as ManagedDevice;
-                if (managedDevice != null)
-                {
-                    managedDevice.Started = false;
-                }
-                return managedDevice != null && this._devices.Remove(managedDevice);
+                var managedDevice = (ManagedDevice)device;
+                managedDevice.Started = false;
+                return this._devices.Remove(managedDevice);
             }
         }
 
@@ -214,9 +211,9 @@ namespace LORRIVEX.Comms.AccessEngine
     /// <summary>
     /// A device of the engine: it holds what it was created with.
     /// </summary>
-    public class ManagedDevice : IDeviceInformation
+    internal class ManagedDevice : IDeviceInformation
     {
-        internal ManagedDevice(ManagedDeviceType deviceType, Enum model, string ownerClientName, string remoteLocation, int port)
+        public ManagedDevice(ManagedDeviceType deviceType, Enum model, string ownerClientName, string remoteLocation, int port)
         {
             this.DeviceType = deviceType;
             this.Model = model;
