@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using LORRIVEX.JsonAdapter.Interface;
 using Xunit;
 
 namespace LORRIVEX.JsonAdapter.Tests
@@ -76,6 +79,27 @@ namespace LORRIVEX.JsonAdapter.Tests
                 Thread.Sleep(200);
                 client.SendRaw(first.Skip(10).ToArray());
                 Assert.NotNull(client.WaitFor(x => (string)x["RequestId"] == "00000000-0000-0000-0000-000000000001"));
+            }
+        }
+
+        [Fact]
+        public void FrameSentRightAfterConnectingIsRead()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var server = new JsonInterface(port, 2, 3, Encoding.UTF8);
+            var received = new ManualResetEventSlim();
+            // A slow set-up lets the first read finish before the message handler is attached.
+            server.ClientConnecting += (sender, e) => Thread.Sleep(300);
+            server.MessageReceived += (sender, e) => received.Set();
+            server.Start();
+            using (var client = new TcpClient("127.0.0.1", port))
+            {
+                client.GetStream().Write(TestClient.Frame("{\"Caption\":\"DC_KeepAliveRequest\"}"));
+                Assert.True(received.Wait(5000));
             }
         }
     }

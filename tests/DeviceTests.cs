@@ -235,7 +235,9 @@ namespace LORRIVEX.JsonAdapter.Tests
                 name = (string)client.Request("DC_GetNameRequest")["Parameters"]["Result"];
             }
             Assert.True(SpinWait.SpinUntil(() => JsonService.ClientNameManager.GetInterfaceClientId(name) == null, 5000));
-            Assert.True(SpinWait.SpinUntil(() => !AccessEngine.Instance.AccessCommandsSection.Stop(Engine.Device("c13ac")), 5000));
+            // The engine stops the devices on a background task; Stop answers false for a stopped device.
+            Thread.Sleep(500);
+            Assert.False(AccessEngine.Instance.AccessCommandsSection.Stop(Engine.Device("c13ac")));
         }
     }
 }
