@@ -594,7 +594,7 @@ namespace LORRIVEX.JsonAdapter
                 ownerClientName = JsonService.ClientNameManager.GetClientName(commandContext.SendingCommandClientId);
                 if (ownerClientName != null && !string.IsNullOrEmpty(ownerClientName))
                 {
-                    foreach (var device in this._adapter.AccessEngine.ManagedDevices)
+                    foreach (var device in this._adapter.AccessEngine.ManagedDevices.Where((x) => x.OwnerClientName == ownerClientName))
                     {
                         this._adapter.OnDeviceStopped(device);
                         this._adapter.OnDeviceRemoving(device);

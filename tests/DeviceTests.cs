@@ -187,12 +187,15 @@ namespace LORRIVEX.JsonAdapter.Tests
 
                     Assert.True((bool)other.Request("DC_RemoveDeviceRequest", "c8gone")["Parameters"]["Result"]);
                     Assert.Null(Engine.Device("c8gone"));
+
+                    // Terminating takes only the client's own devices away.
+                    Assert.True(Succeeded(other.Request("FL_StartRequest", "c8other")));
+                    Assert.True(Succeeded(client.Request("DC_TerminateAllDevicesRequest")));
+                    Assert.Null(Engine.Device("c8own"));
+                    Assert.Equal(DeviceState.Online, State("c8other"));
                 }
                 // A device whose owner is gone is listed as unowned.
                 Assert.True(SpinWait.SpinUntil(() => client.Request("DC_GetDevicesRequest")["Parameters"].Values().Any(x => (string)x["DeviceId"] == "c8other"), 5000));
-
-                Assert.True(Succeeded(client.Request("DC_TerminateAllDevicesRequest")));
-                Assert.Null(Engine.Device("c8own"));
                 Assert.NotNull(Engine.Device("c8other"));
             }
         }
