@@ -61,7 +61,10 @@ namespace LORRIVEX.JsonAdapter
                     throw new Exception("Thread in which method ExecuteJsonCommand is executed is not associated with command execution context");
                 ownerClientName = JsonService.ClientNameManager.GetClientName(commandContext.SendingCommandClientId);
                 var connectedDevices = deviceIds
-                    .Select((deviceId) => LORRIVEX.Comms.AccessEngine.AccessEngine.Instance.ManagedDevices.SingleOrDefault((x) => string.Compare(x.UniqueId, deviceId, true) == 0));
+                    .Select((deviceId) => LORRIVEX.Comms.AccessEngine.AccessEngine.Instance.ManagedDevices.SingleOrDefault((x) => string.Compare(x.UniqueId, deviceId, true) == 0))
+                    .Where((x) => x != null);
+                // An id of no managed device is not started.
+                notStartedDevices.AddRange(deviceIds.Where((deviceId) => !connectedDevices.Any((x) => string.Compare(x.UniqueId, deviceId, true) == 0)));
                 var cardWriters = connectedDevices.Where(x => x.DeviceType == ManagedDeviceType.CardReaderGADC ||
                         x.DeviceType == ManagedDeviceType.CardReaderGADC_MH ||
                         x.DeviceType == ManagedDeviceType.CardReaderGADC_MH_AR12_w_conf ||

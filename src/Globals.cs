@@ -146,9 +146,9 @@ namespace LORRIVEX.JsonAdapter
 				}
 				else if(encoding == Encoding.ASCII)
 				{
-					// ASCII is written by its Windows code page, which reads back through the
+					// ASCII is written by its own code page, which reads back through the
 					// numeric code page branch.
-					writer.WriteValue(encoding.WindowsCodePage.ToString());
+					writer.WriteValue(encoding.CodePage.ToString());
 				}
 				else
 				{

@@ -229,7 +229,7 @@ namespace LORRIVEX.JsonAdapter
         string QuickInitGATIO055Device(
                                                                        [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Device Type", "", "", "GATIO055", isRequiredParameter: true)]
                                                                        LORRIVEXDeviceType deviceType,
-                                                                       [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "New Device name", isPasswordType : true)]
+                                                                       [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "New Device name", "", "", "", false, "dcdeviceadd")]
                                                                        NewDeviceIdentification newDeviceId = null,
                                                                        string remoteLocation = null,
                                                                        uint tcpPort =(uint)0,

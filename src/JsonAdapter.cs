@@ -176,10 +176,7 @@ namespace LORRIVEX.JsonAdapter
         internal void OnDeviceStopped(IDeviceInformation device)
         {
             DeviceStateInformation deviceState;
-            // Unlike the other lookups this match ignores case, so an id differing only in case
-            // from the stored one still goes Offline here but would not go Online in
-            // OnDeviceStarted.
-            if ((deviceState = _deviceStates.SingleOrDefault(x => x.DeviceUniqueId.Equals(device.UniqueId, StringComparison.OrdinalIgnoreCase))) != null)
+            if ((deviceState = _deviceStates.SingleOrDefault(x => x.DeviceUniqueId == device.UniqueId)) != null)
             {
                 deviceState.State = DeviceState.Offline;
             }

@@ -125,6 +125,8 @@ namespace LORRIVEX.JsonAdapter
                 MobileConnectServerPort = 8280;
                 MobileConnectSessionExpireTime = 1800;
                 NotificationsToAllClients = true;
+                // Without a configuration node in the file, the defaults are what is shown.
+                _generalConfigurationXml = "<configuration><password>" + Password.LORRIVEXEncrypt() + "</password></configuration>";
 
                 var assemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 _configurationFilePath = Path.Combine(assemblyPath, "JsonConfiguration.xml");

@@ -444,6 +444,7 @@ namespace LORRIVEX.JsonAdapter
                         {
                             throw new Exception(string.Format("Duplicate command ({0}) for device ({1})", cmd.Name, device));
                         }
+                        allCommands.Add(cmdIdentification);
                     }
                 }
                 else
@@ -529,7 +530,8 @@ namespace LORRIVEX.JsonAdapter
                 var clearBytes = Encoding.Unicode.GetBytes(content);
                 var pdb = new byte[32];
                 var iv = new byte[16];
-                Array.Copy(Encoding.Unicode.GetBytes(password), pdb, Encoding.Unicode.GetBytes(password).Length);
+                // The key is the password's first 32 bytes, padded with zeros.
+                Array.Copy(Encoding.Unicode.GetBytes(password), pdb, Math.Min(Encoding.Unicode.GetBytes(password).Length, pdb.Length));
                 Array.Copy(pdb, iv, 16);
 
                 using (cryptographyAlgorithm = Rijndael.Create())
@@ -829,7 +831,7 @@ namespace LORRIVEX.JsonAdapter
                     {
                         commandParameterValue = ConvertJsonObjectToRealObject(commandParameterValue, methodParameter.Name, jsonParameterType);
 
-                        if (!commandParameterValue.GetType().Equals(jsonParameterType))
+                        if (commandParameterValue != null && !commandParameterValue.GetType().Equals(jsonParameterType))
                         {
                             commandParameterValue = commandParameterValue.ConvertValue(jsonParameterType);
                         }
@@ -975,7 +977,8 @@ namespace LORRIVEX.JsonAdapter
                         {
                             _messagesReceived++;
 
-                            commandQueueItem = _incommingCommandQueue.FirstOrDefault(x => x.Command is AccessEngineResponse);
+                            // Responses, and what is no request (notifications, unknown captions), go first.
+                            commandQueueItem = _incommingCommandQueue.FirstOrDefault(x => !(x.Command is AccessEngineRequest));
 
                             if (commandQueueItem != null)
                             {

@@ -4,6 +4,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using LORRIVEX.JsonAdapter.Interface;
@@ -38,12 +39,7 @@ namespace LORRIVEX.JsonAdapter.Tests
             using (var client = new TestClient())
             {
                 var json = "{\"Caption\":\"DC_GetAdapterVersionRequest\",\"Id\":\"" + Guid.Empty + "\"}";
-                var compressed = new MemoryStream();
-                using (var gzip = new GZipStream(compressed, CompressionMode.Compress))
-                {
-                    gzip.Write(Encoding.UTF8.GetBytes(json));
-                }
-                client.SendRaw(TestClient.Frame("*ziped*" + Convert.ToBase64String(compressed.ToArray())));
+                client.SendRaw(TestClient.Frame("*ziped*" + Compress(json)));
                 Assert.Equal(Constants.Version, (string)client.WaitFor(x => (string)x["RequestId"] == Guid.Empty.ToString())["Parameters"]["Result"]);
 
                 var log = new StringWriter();
@@ -55,13 +51,31 @@ namespace LORRIVEX.JsonAdapter.Tests
                     Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("JsonInterfaceClient.DataReceivedCallback"), 5000));
                     client.SendRaw(TestClient.Frame("*ziped*not base64"));
                     Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("Invalid data received"), 5000));
+                    // A frame that expands beyond 16 MiB is refused.
+                    client.SendRaw(TestClient.Frame("*ziped*" + Compress(json + new string(' ', 17 * 1024 * 1024))));
+                    Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("A compressed frame expands to more than"), 5000));
+                    // Notifications and unknown captions leave the queue too.
+                    client.Send(new Newtonsoft.Json.Linq.JObject { ["Caption"] = "UnknownNotification" });
+                    client.Send(new Newtonsoft.Json.Linq.JObject { ["Caption"] = "Unknown" });
                     Assert.True(client.Request("DC_KeepAliveRequest")["Result"].Value<bool>("Successful"));
+                    var queue = (System.Collections.ICollection)typeof(JsonService).GetField("_incommingCommandQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    Assert.True(SpinWait.SpinUntil(() => queue.Count == 0, 5000));
                 }
                 finally
                 {
                     Console.SetError(standardError);
                 }
             }
+        }
+
+        private static string Compress(string json)
+        {
+            var compressed = new MemoryStream();
+            using (var gzip = new GZipStream(compressed, CompressionMode.Compress))
+            {
+                gzip.Write(Encoding.UTF8.GetBytes(json));
+            }
+            return Convert.ToBase64String(compressed.ToArray());
         }
 
         [Fact]
@@ -101,6 +115,33 @@ namespace LORRIVEX.JsonAdapter.Tests
                 client.GetStream().Write(TestClient.Frame("{\"Caption\":\"DC_KeepAliveRequest\"}"));
                 Assert.True(received.Wait(5000));
             }
+        }
+
+        [Fact]
+        public void StopClosesTheClientsAndStartAcceptsAgain()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var server = new JsonInterface(port, 2, 3, Encoding.UTF8);
+            server.Start();
+            using (var client = new TcpClient("127.0.0.1", port))
+            {
+                Assert.True(SpinWait.SpinUntil(() => server.ConnectedClients.Any(), 5000));
+                server.Stop();
+                client.ReceiveTimeout = 5000;
+                Assert.Equal(0, client.GetStream().Read(new byte[1], 0, 1));
+            }
+            // The accept that was pending at the stop ends without taking the process down.
+            Thread.Sleep(300);
+            server.Start();
+            using (var client = new TcpClient("127.0.0.1", port))
+            {
+                Assert.True(SpinWait.SpinUntil(() => server.ConnectedClients.Any(), 5000));
+            }
+            server.Stop();
         }
     }
 }

@@ -37,7 +37,7 @@ namespace LORRIVEX.JsonAdapter.Tests
             using (var client = new TestClient())
             {
                 client.Request("DC_AddFunlineDeviceRequest", "c4fl", new { deviceType = "LORRIVEXCash", remoteLocation = "127.0.0.1" });
-                client.Request("DC_AddCardReaderDeviceRequest", "c4cr", new { deviceType = "LORRIVEXWriter5310", serialNumber = "S-42" });
+                client.Request("DC_AddCardReaderDeviceRequest", "c4cr", new { deviceType = "LORRIVEXWriter5310", serialNumber = "S-42", masterKey = (string)null });
                 client.Request("DC_AddNetWriterDeviceRequest", "c4nw", new { deviceType = "LORRIVEXNetWriter", remoteLocation = "127.0.0.1", tcpPort = 9001 });
                 client.Request("DC_AddGATIO055DeviceRequest", "c4io", new { deviceType = "GATIO055", remoteLocation = "127.0.0.1", tcpPort = 502 });
                 client.Request("DC_AddAccessDeviceRequest", "c4ac", new { deviceType = "GATecoTime", remoteLocation = "127.0.0.1" });
@@ -110,8 +110,8 @@ namespace LORRIVEX.JsonAdapter.Tests
                 client.Request("DC_AddCardReaderDeviceRequest", "c6cr", new { deviceType = "LORRIVEXWriter5200" });
                 other.Request("DC_AddFunlineDeviceRequest", "c6other", new { deviceType = "LORRIVEXAccess", remoteLocation = "127.0.0.1" });
 
-                var notStarted = client.Request("DC_StartDevicesRequest", null, new { devices = new[] { "c6fl", "c6cr", "c6other" } });
-                Assert.Equal(new[] { "c6other" }, ((JObject)notStarted["Parameters"]).Properties().Select(x => (string)x.Value));
+                var notStarted = client.Request("DC_StartDevicesRequest", null, new { devices = new[] { "c6fl", "c6cr", "c6other", "c6unknown" } });
+                Assert.Equal(new[] { "c6other", "c6unknown" }, ((JObject)notStarted["Parameters"]).Properties().Select(x => (string)x.Value).OrderBy(x => x));
                 Assert.Equal(DeviceState.Online, State("c6fl"));
                 Assert.Equal(DeviceState.Online, State("c6cr"));
                 Assert.Equal(DeviceState.Offline, State("c6other"));

@@ -126,7 +126,7 @@ namespace LORRIVEX.JsonAdapter.Tests
             }
             var key = new byte[32];
             var passwordBytes = Encoding.Unicode.GetBytes(password);
-            Array.Copy(passwordBytes, key, passwordBytes.Length);
+            Array.Copy(passwordBytes, key, Math.Min(passwordBytes.Length, key.Length));
             using (var aes = Aes.Create())
             {
                 aes.Key = key;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using LORRIVEX.Comms.AccessEngine.Data.Enums;
 using Xunit;
 
@@ -32,17 +33,17 @@ namespace LORRIVEX.JsonAdapter.Tests
             Assert.Contains("<password>LORRIVEX</password>", original);
             Assert.DoesNotContain(">LORRIVEX<", File.ReadAllText(ConfigurationFile));
 
-            var updated = original.Replace("<password>LORRIVEX</password>", "<password>Secret1</password>")
+            var updated = original.Replace("<password>LORRIVEX</password>", "<password>Secret1Secret1Secret1</password>")
                 .Replace("<responseTimeout>30000</responseTimeout>", "<responseTimeout>1234</responseTimeout>");
             try
             {
                 Assert.True(Engine.Adapter.UpdateGeneralConfiguration(updated).Success);
                 Assert.Equal(1234, JsonConfiguration.ResponseTimeout);
-                Assert.DoesNotContain("Secret1", File.ReadAllText(ConfigurationFile));
-                Assert.Contains("<password>Secret1</password>", Engine.Adapter.GeneralConfiguration);
+                Assert.DoesNotContain("Secret1Secret1Secret1", File.ReadAllText(ConfigurationFile));
+                Assert.Contains("<password>Secret1Secret1Secret1</password>", Engine.Adapter.GeneralConfiguration);
                 using (var client = new TestClient(login: false))
                 {
-                    Assert.True(client.Login("Secret1").Value<bool>("LoggedIn"));
+                    Assert.True(client.Login("Secret1Secret1Secret1").Value<bool>("LoggedIn"));
                 }
             }
             finally
@@ -50,6 +51,22 @@ namespace LORRIVEX.JsonAdapter.Tests
                 Engine.Adapter.UpdateGeneralConfiguration(original);
             }
             Assert.Equal(30000, JsonConfiguration.ResponseTimeout);
+
+            // Without the file the defaults are shown, and can be saved.
+            var reload = typeof(JsonConfiguration).GetMethod("InitializeConfiguration", BindingFlags.NonPublic | BindingFlags.Static);
+            File.Move(ConfigurationFile, ConfigurationFile + ".moved");
+            try
+            {
+                reload.Invoke(null, null);
+                Assert.Equal("<configuration><password>LORRIVEX</password></configuration>", Engine.Adapter.GeneralConfiguration);
+                Assert.True(Engine.Adapter.UpdateGeneralConfiguration(Engine.Adapter.GeneralConfiguration).Success);
+            }
+            finally
+            {
+                File.Move(ConfigurationFile + ".moved", ConfigurationFile, true);
+                reload.Invoke(null, null);
+            }
+            Assert.Equal(original, Engine.Adapter.GeneralConfiguration);
         }
 
         [Fact]

@@ -27,6 +27,18 @@ namespace LORRIVEX.JsonAdapter.Tests
             void Command();
         }
 
+        public interface ICommandWithoutName
+        {
+            [LORRIVEXApiMethod(LORRIVEXApiOperationType.Action, "", "", LORRIVEXApiType.Implementation, null)]
+            void Unnamed();
+        }
+
+        public struct Point
+        {
+            public int X { get; set; }
+            public int Y { get; set; }
+        }
+
         [Fact]
         public void ParameterConverterReadsEncodingsEnumsHexAndAddresses()
         {
@@ -52,9 +64,9 @@ namespace LORRIVEX.JsonAdapter.Tests
         public void ParameterConverterWritesWhatItReadsBack()
         {
             var converter = new JsonParameterConverter();
-            var values = new object[] { Encoding.UTF8, Encoding.Latin1, LORRIVEXDeviceType.LORRIVEXNetWriter, new byte[] { 0x0A, 0xBC }, IPAddress.Parse("127.0.0.1") };
+            var values = new object[] { Encoding.UTF8, Encoding.Latin1, Encoding.ASCII, LORRIVEXDeviceType.LORRIVEXNetWriter, new byte[] { 0x0A, 0xBC }, IPAddress.Parse("127.0.0.1") };
             var json = JsonConvert.SerializeObject(values, converter);
-            Assert.Equal("[\"UTF-8\",\"28591\",\"LORRIVEXNetWriter\",\"0x0ABC\",\"127.0.0.1\"]", json);
+            Assert.Equal("[\"UTF-8\",\"28591\",\"20127\",\"LORRIVEXNetWriter\",\"0x0ABC\",\"127.0.0.1\"]", json);
 
             var texts = JArray.Parse(json);
             for (int i = 0; i < values.Length; i++)
@@ -102,6 +114,10 @@ namespace LORRIVEX.JsonAdapter.Tests
             var result = response.GetObject<CardIdentificationLORRIVEXAccessResult>();
             Assert.Equal("A;B;", result.Texts);
             Assert.True(result.UseSpecialActions);
+
+            response.Parameters = new Dictionary<string, object> { ["x"] = 3L, ["Y"] = "4" };
+            var point = response.GetObject<Point>();
+            Assert.Equal((3, 4), (point.X, point.Y));
         }
 
         [Fact]
@@ -145,6 +161,9 @@ namespace LORRIVEX.JsonAdapter.Tests
 
             var unknown = Assert.Throws<Exception>(() => CommandEntity.CreateFromMethod(typeof(IUnknownCompatibility).GetMethod("Command")));
             Assert.Equal("Could not create the command for type 'Command' as the compatibility 'NoSuchDevice' is not a valid supported device.", unknown.Message);
+
+            var unnamed = CommandEntity.CreateFromMethod(typeof(ICommandWithoutName).GetMethod("Unnamed"));
+            Assert.Equal(("Unnamed", string.Empty), (unnamed.Name, unnamed.Group));
         }
 
         [Fact]

@@ -239,14 +239,14 @@ namespace LORRIVEX.JsonAdapter.Helpers
         /// <summary>
         /// The group comes from the first three characters of the command name, compared without
         /// case, e.g. "cr_ReadCard" gives the card reader section. Names shorter than three
-        /// characters, unknown prefixes or other operation types yield an empty string. CommandName
-        /// must not be null.
+        /// characters, an unset name, unknown prefixes or other operation types yield an empty
+        /// string.
         /// </summary>
         private static string GetGroup(LORRIVEXApiAttribute attribute)
         {
             string group = String.Empty;
             string prefix = null;
-            if (attribute.CommandName.Length >= 3)
+            if (attribute.CommandName != null && attribute.CommandName.Length >= 3)
             {
                 prefix = attribute.CommandName.Substring(0, 3);
             }

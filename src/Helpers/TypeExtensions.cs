@@ -34,6 +34,8 @@ namespace LORRIVEX.JsonAdapter.Helpers
             else if (type.IsClass || (type.IsValueType && !type.IsPrimitive))
             {
                 ret = Activator.CreateInstance<T>();
+                // A struct is filled through one boxed copy, which becomes the result.
+                object target = ret;
                 if (response.Parameters != null)
                 {
                     var properties = typeof(T).GetProperties(BindingFlags.Instance | BindingFlags.Public);
@@ -48,13 +50,14 @@ namespace LORRIVEX.JsonAdapter.Helpers
                                 value = TypeExtensions.ConvertValue(value, property.PropertyType);
                                 try
                                 {
-                                    property.SetValue(ret, value, null);
+                                    property.SetValue(target, value, null);
                                 }
                                 catch { }
                             }
                         }
                     }
                 }
+                ret = (T)target;
             }
 
             return ret;
@@ -238,6 +241,7 @@ namespace LORRIVEX.JsonAdapter.Helpers
         {
             T ret = default(T);
             ret = Activator.CreateInstance<T>();
+            object target = ret;
             if (request.Parameters != null)
             {
                 var properties = typeof(T).GetProperties(BindingFlags.Instance | BindingFlags.Public);
@@ -249,7 +253,7 @@ namespace LORRIVEX.JsonAdapter.Helpers
                         {
                             try
                             {
-                                property.SetValue(ret, request.Parameters[property.Name], null);
+                                property.SetValue(target, request.Parameters[property.Name], null);
                             }
                             catch { }
                         }
@@ -257,7 +261,7 @@ namespace LORRIVEX.JsonAdapter.Helpers
                 }
             }
 
-            return ret;
+            return (T)target;
         }
     }
 }

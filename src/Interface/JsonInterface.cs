@@ -24,6 +24,9 @@ namespace LORRIVEX.JsonAdapter.Interface
 
         System.Collections.Generic.List<byte> _receivedData = new List<byte>();
 
+        // A compressed frame that expands beyond this is refused like any invalid frame.
+        const int MaxDecompressedLength = 16 * 1024 * 1024;
+
         #endregion
 
         internal JsonInterfaceClient(TcpClient client, byte startOfFrame, byte endOfFrame, Encoding encoding)
@@ -216,7 +219,16 @@ namespace LORRIVEX.JsonAdapter.Interface
                     using (MemoryStream inputStream = new MemoryStream(Convert.FromBase64String(inputString), false))
                     using (System.IO.Compression.GZipStream gZipStream = new System.IO.Compression.GZipStream(inputStream, System.IO.Compression.CompressionMode.Decompress))
                     {
-                        gZipStream.CopyTo(outputStream);
+                        var block = new byte[81920];
+                        int read;
+                        while ((read = gZipStream.Read(block, 0, block.Length)) > 0)
+                        {
+                            if (outputStream.Length + read > MaxDecompressedLength)
+                            {
+                                throw new InvalidDataException("A compressed frame expands to more than " + MaxDecompressedLength + " bytes");
+                            }
+                            outputStream.Write(block, 0, read);
+                        }
                     }
 
                     result = _encoding.GetString(outputStream.ToArray());
@@ -302,6 +314,10 @@ namespace LORRIVEX.JsonAdapter.Interface
             lock(this)
             {
                 this._server.Stop();
+                foreach (var client in this._connectedClients)
+                {
+                    client.Close();
+                }
                 this._connectedClients.Clear();
             }
         }
@@ -366,7 +382,15 @@ namespace LORRIVEX.JsonAdapter.Interface
                 }
             }
 
-            this._server.BeginAcceptTcpClient(AcceptPendingRequest, _server);
+            try
+            {
+                this._server.BeginAcceptTcpClient(AcceptPendingRequest, _server);
+            }
+            catch (Exception ex)
+            {
+                // The listener was stopped; Start begins accepting again.
+                Logging.ApplicationLogger.LogError("JsonInterface.AcceptPendingRequest", ex);
+            }
         }
 
 
