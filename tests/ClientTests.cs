@@ -96,14 +96,19 @@ namespace LORRIVEX.JsonAdapter.Tests
             }
         }
 
-        [Fact]
-        public void FrameSentRightAfterConnectingIsRead()
+        private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
+            return port;
+        }
 
+        [Fact]
+        public void FrameSentRightAfterConnectingIsRead()
+        {
+            int port = FreePort();
             var server = new JsonInterface(port, 2, 3, Encoding.UTF8);
             var received = new ManualResetEventSlim();
             // A slow set-up lets the first read finish before the message handler is attached.
@@ -120,11 +125,7 @@ namespace LORRIVEX.JsonAdapter.Tests
         [Fact]
         public void StopClosesTheClientsAndStartAcceptsAgain()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
+            int port = FreePort();
             var server = new JsonInterface(port, 2, 3, Encoding.UTF8);
             server.Start();
             using (var client = new TcpClient("127.0.0.1", port))
