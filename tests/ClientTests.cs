@@ -44,16 +44,19 @@ namespace LORRIVEX.JsonAdapter.Tests
 
                 var log = new StringWriter();
                 var standardError = Console.Error;
-                Console.SetError(log);
+                // The log is written on other threads: it is read under the writer's own lock.
+                var synchronizedLog = TextWriter.Synchronized(log);
+                Console.SetError(synchronizedLog);
+                Func<string, bool> logged = (text) => { lock (synchronizedLog) { return log.ToString().Contains(text); } };
                 try
                 {
                     client.SendRaw(TestClient.Frame("this is not JSON"));
-                    Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("JsonInterfaceClient.DataReceivedCallback"), 5000));
+                    Assert.True(SpinWait.SpinUntil(() => logged("JsonInterfaceClient.DataReceivedCallback"), 5000));
                     client.SendRaw(TestClient.Frame("*ziped*not base64"));
-                    Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("Invalid data received"), 5000));
+                    Assert.True(SpinWait.SpinUntil(() => logged("Invalid data received"), 5000));
                     // A frame that expands beyond 16 MiB is refused.
                     client.SendRaw(TestClient.Frame("*ziped*" + Compress(json + new string(' ', 17 * 1024 * 1024))));
-                    Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("A compressed frame expands to more than"), 5000));
+                    Assert.True(SpinWait.SpinUntil(() => logged("A compressed frame expands to more than"), 5000));
                     // Notifications and unknown captions leave the queue too.
                     client.Send(new Newtonsoft.Json.Linq.JObject { ["Caption"] = "UnknownNotification" });
                     client.Send(new Newtonsoft.Json.Linq.JObject { ["Caption"] = "Unknown" });
