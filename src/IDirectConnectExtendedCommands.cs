@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LORRIVEX.Utils.Attributes;
 using LORRIVEX.Comms.Devices;
 using LORRIVEX.Utils.Enums;
-using LORRIVEX.Comms.Devices;
 using LORRIVEX.Direct.Connect.Commands;
 using LORRIVEX.Comms.AccessEngine.Data;
 using LORRIVEX.Comms.Devices.FunLine.Results;
@@ -35,7 +34,7 @@ namespace LORRIVEX.JsonAdapter
                                                                     [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "New device name/identification", "", "", "", false, "dcdeviceadd")]
                                                                     NewDeviceIdentification newDeviceId = null, 
                                                                     [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "TCP port", "0", "65535", "8000")]
-                                                                    int tcpPort = (int)8000/* the client listening port */,
+                                                                    int tcpPort = 8000/* the client listening port */,
                                                                     [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Device address", "", "", "255")]
                                                                     byte address = 255, 
                                                                     [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Is online check", "", "", "true")]
@@ -59,7 +58,7 @@ namespace LORRIVEX.JsonAdapter
                                                                [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "New Device name", "", "", "", false, "dcdeviceadd")]
                                                                NewDeviceIdentification newDeviceId = null, 
                                                                [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "TCP port", "0", "65535", "8226")]
-                                                               int tcpPort = (int) 8226/* the client listening port */, 
+                                                               int tcpPort = 8226/* the client listening port */, 
                                                                [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Device address", "", "", "255")]
                                                                byte address = 255, 
                                                                [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Use FIU indentification ", "", "", "false")]
@@ -80,13 +79,13 @@ namespace LORRIVEX.JsonAdapter
                                                                        [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "New Device name", "", "", "", false, "dcdeviceadd")]
                                                                        NewDeviceIdentification newDeviceId = null, 
                                                                        [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "COM Port", "", "", "0")]
-                                                                       byte comPort = (byte) 0, 
+                                                                       byte comPort = 0, 
                                                                        string serialNumber = "", 
                                                                        [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "auto scan", "", "", "false")]
                                                                        bool autoScan = false, 
                                                                        string masterKey = "", 
                                                                        [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "locker segment block", "", "", "4")]
-                                                                       byte lockerSegmentBlock = (byte) 4, 
+                                                                       byte lockerSegmentBlock = 4, 
                                                                        [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Notify to all adapters", "", "", "true")]
                                                                        bool sendNotificationsToAllAdapters = true);
 
@@ -109,7 +108,7 @@ namespace LORRIVEX.JsonAdapter
                                                                       [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Device Serial Number", isPasswordType : true)]
                                                    string serialNumber = "", 
                                                    [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "locker segment block", "", "", "4")]
-                                                                      byte lockerSegmentBlock = (byte) 4, 
+                                                                      byte lockerSegmentBlock = 4, 
                                                                       [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Notify to all adapters", "", "", "true")]
                                                                       bool sendNotificationsToAllAdapters = true);
 
@@ -181,7 +180,7 @@ namespace LORRIVEX.JsonAdapter
                                                                           [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "New device name/identification", "", "", "", false, "dcdeviceadd")]
                                                                           NewDeviceIdentification newDeviceId = null, 
                                                                           [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "TCP port", "0", "65535", "8000")]
-                                                                          int tcpPort = (int)8000, 
+                                                                          int tcpPort = 8000, 
                                                                           [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Device address", "", "", "255")]
                                                                           byte address =  255, 
                                                                           [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Is online check", "", "", "true")]
@@ -211,9 +210,9 @@ namespace LORRIVEX.JsonAdapter
                                                                             [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "auto scan", "", "", "false")] bool autoScan = false, 
                                                                             string masterKey = "", 
                                                                             [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "locker segment block", "", "", "4")]
-                                                                            byte lockerSegmentBlock = (byte)4,
+                                                                            byte lockerSegmentBlock = 4,
                                                                             string remoteLocation = null,
-                                                                        uint tcpPort =(uint)0,
+                                                                        uint tcpPort = 0,
                                                                         [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Notify to all adapters", "", "", "true")]
                                                                         bool sendNotificationsToAllAdapters = true,
                                                                         [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Start reconnect loop", "", "", "false")]
@@ -232,7 +231,7 @@ namespace LORRIVEX.JsonAdapter
                                                                        [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "New Device name", "", "", "", false, "dcdeviceadd")]
                                                                        NewDeviceIdentification newDeviceId = null,
                                                                        string remoteLocation = null,
-                                                                       uint tcpPort =(uint)0,
+                                                                       uint tcpPort = 0,
                                                                        [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Start reconnect loop", "", "", "false")]
                                                                        bool startReconnectLoop = false,
                                                                        [LORRIVEXApiParameterAttribute(LORRIVEXApiRestLocation.BodyParameter, "Notify to all adapters", "", "", "true")]
