@@ -908,8 +908,7 @@ namespace LORRIVEX.JsonAdapter
                 if (commandContext == null)
                     throw new Exception("Thread in which method ExecuteJsonCommand is executed is not associated with command execution context");
 
-                Guid clientId = Guid.Empty;
-                clientId = commandContext.SendingCommandClientId;
+                Guid clientId = commandContext.SendingCommandClientId;
 
                 Guid? foundClientId = JsonService.ClientNameManager.GetInterfaceClientId(name);
 
@@ -1144,16 +1143,16 @@ namespace LORRIVEX.JsonAdapter
         [LORRIVEXApiMethod(LORRIVEXApiOperationType.System, "Stop device", "General / Access", LORRIVEXApiType.Request, "DC_StopAccessDeviceRequest")]
         public bool StopAccessDevice([LORRIVEXApiParameter(LORRIVEXApiRestLocation.JsonBodyObject, "JsonPropertyDeviceSelector", "", "Unique identifier of the device", "dcdevicecommand", false)]IDeviceInformation device)
         {
-            bool started = false;
+            bool stopped = false;
             lock (this)
             {
-                started = LORRIVEX.Comms.AccessEngine.AccessEngine.Instance.AccessCommandsSection.Stop(device);
-                if (started)
+                stopped = LORRIVEX.Comms.AccessEngine.AccessEngine.Instance.AccessCommandsSection.Stop(device);
+                if (stopped)
                 {
                     this._adapter.OnDeviceStopped(device);
                 }
             }
-            return started;
+            return stopped;
         }
 
         /// <summary>
@@ -1323,45 +1322,43 @@ namespace LORRIVEX.JsonAdapter
         /// <returns></returns>
         public string AddGATIO055Device(LORRIVEXDeviceType deviceType, string remoteLocation, uint tcpPort, NewDeviceIdentification newDeviceId = null, bool sendNotificationsToAllAdapters = true)
         {
+            string uniqueId = null;
+            string deviceId = newDeviceId != null ? newDeviceId.DeviceId : null;
+            lock (this)
             {
-                string uniqueId = null;
-                string deviceId = newDeviceId != null ? newDeviceId.DeviceId : null;
-                lock (this)
+                CommandExecutionContext commandContext = Thread.GetData(JsonService.ThreadDataSlot) as CommandExecutionContext;
+                if (commandContext == null)
+                    throw new Exception("Thread in which method ExecuteJsonCommand is executed is not associated with command execution context");
+
+                if (this.GuaranteeDeviceIdUnique(deviceId, deviceType))
                 {
-                    CommandExecutionContext commandContext = Thread.GetData(JsonService.ThreadDataSlot) as CommandExecutionContext;
-                    if (commandContext == null)
-                        throw new Exception("Thread in which method ExecuteJsonCommand is executed is not associated with command execution context");
+                    var ownerClientName = JsonService.ClientNameManager.GetClientName(commandContext.SendingCommandClientId);
 
-                    if (this.GuaranteeDeviceIdUnique(deviceId, deviceType))
+                    var device = this._adapter.AccessEngine.CreateGATIO055Device(deviceType, ownerClientName, remoteLocation, tcpPort);
+                    device.SendNotificationsToAllAdapters = sendNotificationsToAllAdapters;
+                    bool success = false;
+
+                    // Added to support user defined unique device ID
+                    if (string.IsNullOrWhiteSpace(deviceId))
                     {
-                        var ownerClientName = JsonService.ClientNameManager.GetClientName(commandContext.SendingCommandClientId);
-
-                        var device = this._adapter.AccessEngine.CreateGATIO055Device(deviceType, ownerClientName, remoteLocation, tcpPort);
-                        device.SendNotificationsToAllAdapters = sendNotificationsToAllAdapters;
-                        bool success = false;
-
-                        // Added to support user defined unique device ID
-                        if (string.IsNullOrWhiteSpace(deviceId))
-                        {
-                            deviceId = Guid.NewGuid().ToString("D");
-                        }
-
-                        success = this._adapter.AccessEngine.AddManagedDevice(this._adapter.AdapterId, device, deviceId);
-
-                        if (success)
-                            uniqueId = deviceId;
-                        else
-                            throw new Exception("Error occured while adding the device");
-                        _adapter.OnDeviceAdding(device, remoteLocation, (int)tcpPort);
+                        deviceId = Guid.NewGuid().ToString("D");
                     }
+
+                    success = this._adapter.AccessEngine.AddManagedDevice(this._adapter.AdapterId, device, deviceId);
+
+                    if (success)
+                        uniqueId = deviceId;
                     else
-                    {
-                        throw new Exception($"A device with a different type and the same unique Id was already added and couldnot be removed.");
-                    }
+                        throw new Exception("Error occured while adding the device");
+                    _adapter.OnDeviceAdding(device, remoteLocation, (int)tcpPort);
                 }
-
-                return uniqueId;
+                else
+                {
+                    throw new Exception($"A device with a different type and the same unique Id was already added and couldnot be removed.");
+                }
             }
+
+            return uniqueId;
         }
 
         /// <summary>
@@ -1556,16 +1553,16 @@ namespace LORRIVEX.JsonAdapter
         public bool CloseCardReaderDevice([LORRIVEXApiParameter(LORRIVEXApiRestLocation.JsonBodyObject, "JsonPropertyDeviceSelector", "",
             "Unique identifier of the device", "dcdevicecommand", false)]IDeviceInformation device)
         {
-            bool started = false;
+            bool stopped = false;
             lock (this)
             {
-                started = LORRIVEX.Comms.AccessEngine.AccessEngine.Instance.CardReaderCommandsSection.CloseDevice(device);
-                if (started)
+                stopped = LORRIVEX.Comms.AccessEngine.AccessEngine.Instance.CardReaderCommandsSection.CloseDevice(device);
+                if (stopped)
                 {
                     this._adapter.OnDeviceStopped(device);
                 }
             }
-            return started;
+            return stopped;
         }
 
         /// <summary>
