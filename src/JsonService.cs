@@ -340,7 +340,7 @@ namespace LORRIVEX.JsonAdapter
 
         private static IEnumerable<CommandEntity> CreateCommandList()
         {
-            CommandEntity responseInformation; string tmpString;
+            CommandEntity responseInformation; string namePrefix;
             var result = new List<CommandEntity>();
 
             List<Type> types = typeof(IAccessEngine).Assembly.GetExportedTypes().ToList();
@@ -423,8 +423,8 @@ namespace LORRIVEX.JsonAdapter
             {
                 if (cmd.Name.EndsWith("Request", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    tmpString = cmd.Name.Substring(0, cmd.Name.Length - "Request".Length);
-                    cmd.NotificationCommand = result.FirstOrDefault(x => x.Name.StartsWith(tmpString, StringComparison.InvariantCultureIgnoreCase) && x.Name.EndsWith("Notification", StringComparison.InvariantCultureIgnoreCase));
+                    namePrefix = cmd.Name.Substring(0, cmd.Name.Length - "Request".Length);
+                    cmd.NotificationCommand = result.FirstOrDefault(x => x.Name.StartsWith(namePrefix, StringComparison.InvariantCultureIgnoreCase) && x.Name.EndsWith("Notification", StringComparison.InvariantCultureIgnoreCase));
                 }
             }
 
@@ -528,15 +528,15 @@ namespace LORRIVEX.JsonAdapter
             try
             {
                 var clearBytes = Encoding.Unicode.GetBytes(content);
-                var pdb = new byte[32];
+                var key = new byte[32];
                 var iv = new byte[16];
                 // The key is the password's first 32 bytes, padded with zeros.
-                Array.Copy(Encoding.Unicode.GetBytes(password), pdb, Math.Min(Encoding.Unicode.GetBytes(password).Length, pdb.Length));
-                Array.Copy(pdb, iv, 16);
+                Array.Copy(Encoding.Unicode.GetBytes(password), key, Math.Min(Encoding.Unicode.GetBytes(password).Length, key.Length));
+                Array.Copy(key, iv, iv.Length);
 
                 using (cryptographyAlgorithm = Rijndael.Create())
                 {
-                    cryptographyAlgorithm.Key = pdb;
+                    cryptographyAlgorithm.Key = key;
                     cryptographyAlgorithm.IV = iv;
                     cryptographyAlgorithm.Padding = PaddingMode.PKCS7;
                     encryptedData = cryptographyAlgorithm.CreateEncryptor().TransformFinalBlock(clearBytes, 0, clearBytes.Length);
