@@ -13,7 +13,7 @@ using Xunit;
 namespace LORRIVEX.JsonAdapter.Tests
 {
     /// <summary>
-    /// C2 client names, C14 frames and the framing of the adapter's TCP clients.
+    /// Client names, compressed and invalid frames, and the framing of the adapter's TCP clients.
     /// </summary>
     public class ClientTests
     {

@@ -11,7 +11,8 @@ using Xunit;
 namespace LORRIVEX.JsonAdapter.Tests
 {
     /// <summary>
-    /// C4 to C9, C12 and C13: clients add, start, configure, list and remove devices.
+    /// Clients add, start, configure, list and remove devices, call the engine's commands and
+    /// disconnect.
     /// </summary>
     public class DeviceTests
     {

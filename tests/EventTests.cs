@@ -10,7 +10,7 @@ using Xunit;
 namespace LORRIVEX.JsonAdapter.Tests
 {
     /// <summary>
-    /// H4 to H7: the engine's device events, requests and scan results reach the clients.
+    /// The engine's device events, requests and scan results reach the clients.
     /// </summary>
     public class EventTests
     {

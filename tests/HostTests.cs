@@ -8,7 +8,7 @@ using Xunit;
 namespace LORRIVEX.JsonAdapter.Tests
 {
     /// <summary>
-    /// H1 to H3: what the engine calls on the adapter.
+    /// What the engine calls on the adapter: loading, configuration and device states.
     /// </summary>
     public class HostTests
     {

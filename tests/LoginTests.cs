@@ -4,7 +4,7 @@ using Xunit;
 namespace LORRIVEX.JsonAdapter.Tests
 {
     /// <summary>
-    /// C1 login and C3 keep-alive and version, through a TCP client of the loaded adapter.
+    /// Login, keep-alive and version, through a TCP client of the loaded adapter.
     /// </summary>
     public class LoginTests
     {

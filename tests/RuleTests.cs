@@ -16,7 +16,7 @@ using Xunit;
 namespace LORRIVEX.JsonAdapter.Tests
 {
     /// <summary>
-    /// The rules and branches the jobs rest on: conversions, command metadata, client names and
+    /// The rules and branches the commands rest on: conversions, command metadata, client names and
     /// the reading of the configuration.
     /// </summary>
     public class RuleTests
