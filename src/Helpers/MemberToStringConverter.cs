@@ -10,7 +10,7 @@ namespace LORRIVEX.JsonAdapter.Helpers
     {
         public static string GetName(Expression<Func<object>> action)
         {
-            var expression = (LambdaExpression)action;
+            LambdaExpression expression = action;
             MemberExpression memberExpression = null;
             if (expression == null)
             {

@@ -128,7 +128,7 @@ namespace LORRIVEX.JsonAdapter.Helpers
                         {
                             throw new Exception("TypeName field in LockerSegment contains invalid value '" + typeInfo.ToString() + "', possible values are: MifareLockerInfo, LegicLockerInfo, ISOLockerInfo");
                         }
-                        ret = (value as Newtonsoft.Json.Linq.JObject).ToObject(targetType, converter);
+                        ret = valueObject.ToObject(targetType, converter);
                     }
                     else
                     {
